@@ -10,7 +10,7 @@ namespace MelveDex.Core
         public static char ENQ = (char) 0x05;
         public static char ACK = (char) 0x06;
         public static char NAK = (char) 0x15;
-        public static char FS = (char) 0x34;
+        public static char FS = (char) 0x1C;
         public static char NUL = (char) 0xFFFF;
 
         /// <summary>

@@ -158,6 +158,11 @@ namespace MelveDex.Core
 
                     var message = "";
                     var readTillEnd = !string.IsNullOrEmpty(endOfMessage);
+                    // With no marker, a buffered Read returns what has arrived and stops once a read
+                    // comes back short. Peek cannot tell that: on .NET Core it waits for the next
+                    // bytes until the timeout.
+                    var buffer = new char[1024];
+                    var count = 0;
                     while (stopwatch.ElapsedMilliseconds <= TimeoutInSeconds * 1000)
                     {
                         var continueReadingFromSocket = true;
@@ -165,12 +170,20 @@ namespace MelveDex.Core
                         {
                             try
                             {
-                                message += ((char)streamReader.Read()).ToString();
+                                if (readTillEnd)
+                                {
+                                    message += ((char)streamReader.Read()).ToString();
+                                }
+                                else
+                                {
+                                    count = streamReader.Read(buffer, 0, buffer.Length);
+                                    message += new string(buffer, 0, count);
+                                }
                                 // The marker check runs on the whole accumulated text, so a marker
                                 // split across reads is still found.
                                 continueReadingFromSocket = readTillEnd
                                     ? !message.EndsWith(endOfMessage)
-                                    : streamReader.Peek() != -1;
+                                    : count == buffer.Length;
                             }
                             catch (IOException e)
                             {

@@ -1,0 +1,6 @@
+namespace MelveDex.Domain.ECOM
+{
+    public interface IECOM
+    {
+    }
+}
