@@ -11,7 +11,7 @@ namespace MelveDex.Core
         public static char ACK = (char) 0x06;
         public static char NAK = (char) 0x15;
         public static char FS = (char) 0x1C;
-        public static char NUL = (char) 0xFFFF;
+        public static char NUL = (char) 0x00;
 
         /// <summary>
         /// XOR of every message byte except STX bytes; ETX is included. For example, "AB" gives

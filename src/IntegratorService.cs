@@ -16,10 +16,10 @@ namespace MelveDex.Core
             // the same value.
             Random random = new Random();
             // min and max bound the digit count. The upper bound passed to Random.Next is
-            // exclusive, so for 3 digits the result falls in 100..998. A count of 0 gives a min of
+            // exclusive, so for 3 digits the result falls in 100..999. A count of 0 gives a min of
             // 0 after truncation. The int casts limit the count to 9 digits.
             int min = (int)Math.Pow(10, numberOfDigits - 1);
-            int max = (int)Math.Pow(10, numberOfDigits) - 1;
+            int max = (int)Math.Pow(10, numberOfDigits);
             return random.Next(min, max).ToString();
         }
     }

@@ -12,6 +12,7 @@ namespace MelveDex.Core
     public class MelveDexTcpClient
     {
         private TcpClient tcpClient;
+        private StreamReader streamReader;
         private readonly Logger logger;
         private string name;
 
@@ -92,7 +93,8 @@ namespace MelveDex.Core
         }
 
         /// <summary>
-        /// After this, tcpClient is null, so Connect must run before any Send or Receive.
+        /// After this, tcpClient and its reader are null, so Connect must run before any Send or
+        /// Receive.
         /// </summary>
         public async Task Close()
         {
@@ -102,6 +104,7 @@ namespace MelveDex.Core
             {
                 tcpClient.Close();
                 tcpClient = null;
+                streamReader = null;
                 logger.Log(LoggingLevel.Trace, $"TcpClient{Name} successfully closed client");
             });
         }
@@ -110,7 +113,7 @@ namespace MelveDex.Core
         {
             await Task.Run(() =>
             {
-                if (tcpClient.Connected)
+                if (Connected)
                 {
                     // The writer is not disposed because disposing it would also close the
                     // NetworkStream. It writes UTF-8 without a BOM.
@@ -143,10 +146,13 @@ namespace MelveDex.Core
         /// </summary>
         public async Task<string> Receive(string endOfMessage)
         {
-            if (tcpClient.Connected)
+            if (Connected)
                 return await Task.Run(() =>
                 {
-                    var streamReader = new StreamReader(tcpClient.GetStream());
+                    // One reader per connection, so bytes it has buffered past one reply are kept
+                    // for the next Receive.
+                    if (streamReader == null)
+                        streamReader = new StreamReader(tcpClient.GetStream());
 
                     // The timeout is given in seconds but set in milliseconds, so 30 becomes
                     // 30000.
@@ -172,7 +178,11 @@ namespace MelveDex.Core
                             {
                                 if (readTillEnd)
                                 {
-                                    message += ((char)streamReader.Read()).ToString();
+                                    var next = streamReader.Read();
+                                    // -1: the peer closed before the marker arrived.
+                                    if (next == -1)
+                                        throw new IOException("Connection closed before the end of the message");
+                                    message += ((char)next).ToString();
                                 }
                                 else
                                 {
@@ -244,7 +254,7 @@ namespace MelveDex.Core
             // is no writer buffer.
             await Task.Run(() =>
             {
-                if (tcpClient.Connected)
+                if (Connected)
                 {
                     tcpClient.GetStream().Write(message, 0, message.Length);
                 }

@@ -232,6 +232,11 @@ namespace MelveDex.Core
                 foreach (var verify in response.VerificationInfo)
                     switch (verify.VerificationType)
                     {
+                        case VerificationType.CashbackConfirmation:
+                            if (response.ResultCode != ResultCode.CashbackConfirmationNeeded)
+                                warnings.Add(
+                                    $"TransactionResponse.VerificationInfo contains CashbackConfirmation but ResultCode is: {response.ResultCode}");
+                            break;
                         case VerificationType.SignatureVerification:
                             if (response.ResultCode != ResultCode.SignatureVerificationNeeded)
                                 warnings.Add(

@@ -15,7 +15,7 @@ namespace MelveDex.Core.Tests
         [Fact]
         public void CalculateLRC_XorsAllButStx_EtxIncluded()
         {
-            var frame = ControlCharacter.STX + "1" + ControlCharacter.FS + "A" + ControlCharacter.ETX;
+            var frame = ControlCharacter.STX + "1" + ControlCharacter.FS + "A" + ControlCharacter.NUL + ControlCharacter.ETX;
 
             Assert.Equal((char)(0x31 ^ 0x1C ^ 0x41 ^ 0x03), ControlCharacter.CalculateLRC(frame));
         }
@@ -47,14 +47,20 @@ namespace MelveDex.Core.Tests
             {
                 var stream = peer.GetStream();
                 var received = client.Receive("<EOT>");
-                foreach (var piece in new[] { "ab", "c<E", "OT>" })
+                foreach (var piece in new[] { "ab", "c<E", "OT>de<EOT>f" })
                 {
                     await Task.Delay(100);
                     await stream.WriteAsync(Encoding.ASCII.GetBytes(piece));
                 }
 
                 Assert.Equal("abc<EOT>", await received);
+                Assert.Equal("de<EOT>", await client.Receive("<EOT>"));
             }
+
+            // The peer has closed with "f" and no marker after it.
+            var unfinished = client.Receive("<EOT>");
+            Assert.Same(unfinished, await Task.WhenAny(unfinished, Task.Delay(3000)));
+            await Assert.ThrowsAsync<EAException>(() => unfinished);
 
             listener.Stop();
         }
