@@ -564,14 +564,11 @@ namespace MelveDex.Core
         {
             // The enum is stored as its integer value, so renumbering ConnectionType changes how
             // existing stored values are read back.
-            int val2 = (int)val;
-            return Plugin.Settings.CrossSettings.Current.AddOrUpdateValue(keyPrefix + key, val2);
+            return Plugin.Settings.CrossSettings.Current.AddOrUpdateValue(keyPrefix + key, (int)val);
         }
         public ConnectionType GetConnectionType(string key, ConnectionType defaultValue = ConnectionType.HTTP)
         {
-            int val = (int)defaultValue;
-            int retrunval = Plugin.Settings.CrossSettings.Current.GetValueOrDefault(keyPrefix + key, val);
-            return (ConnectionType)retrunval;
+            return (ConnectionType)Plugin.Settings.CrossSettings.Current.GetValueOrDefault(keyPrefix + key, (int)defaultValue);
         }
         public void ClearValues(List<string> keys)
         {
