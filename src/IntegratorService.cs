@@ -55,7 +55,7 @@ namespace MelveDex.Core
     {
         private static readonly CultureInfo cultureInfoUS = new CultureInfo("en-US");
 
-        private static readonly Core.Logger logger = new Core.Logger();
+        private static readonly Logger logger = new Logger();
         public static decimal ParseStringToDecimal(string amountString)
         {
             if (string.IsNullOrEmpty(amountString))

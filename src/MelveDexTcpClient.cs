@@ -182,7 +182,7 @@ namespace MelveDex.Core
                                     // -1: the peer closed before the marker arrived.
                                     if (next == -1)
                                         throw new IOException("Connection closed before the end of the message");
-                                    message += ((char)next).ToString();
+                                    message += (char)next;
                                 }
                                 else
                                 {
@@ -216,7 +216,6 @@ namespace MelveDex.Core
                     }
 
                     stopwatch.Stop();
-                    stopwatch = null;
 
                     throw new EAException(EAException.EAErrorCode.TimedOutWait4Respons,
                         $"TcpClient{Name}: No response from socket");

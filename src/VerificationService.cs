@@ -33,7 +33,7 @@ namespace MelveDex.Core
             if (decimal.TryParse(value.ToString(), out var result)) return result;
 
             throw new EFTArgumentException(EFTException.EFTErrorCode.ArgumentInvalid, ParamName.VerificationMap,
-                $"Could not parse verification to decimal.");
+                "Could not parse verification to decimal.");
         }
     }
 }
