@@ -611,8 +611,7 @@ namespace MelveDex.Core
         /// </summary>
         public static List<Language> GetLangList()
         {
-            List<Language> list = new List<Language>() { Arabic, Danish, English, German, Spanish, Finnish, French, Hindi, Icelandic, Norwegian, Dutch, Polish, Portuguese, Russian, Swedish, Chinese};
-            return list;
+            return new List<Language>() { Arabic, Danish, English, German, Spanish, Finnish, French, Hindi, Icelandic, Norwegian, Dutch, Polish, Portuguese, Russian, Swedish, Chinese};
         }
     }
 
@@ -708,10 +707,10 @@ namespace MelveDex.Core
             if (left.Length + right.Length >= receiptWidth)
             {
                 int splitLen = right.Length / 2;
-                var result1 = right.Substring(0, splitLen);
-                var result2 = right.Substring(splitLen);
-                CreateLine(AlignLine(left, result1, receiptWidth), ref receipt, ref receiptLog);
-                CreateLine(AlignLine(string.Empty, result2, receiptWidth), ref receipt, ref receiptLog);
+                var firstHalf = right.Substring(0, splitLen);
+                var secondHalf = right.Substring(splitLen);
+                CreateLine(AlignLine(left, firstHalf, receiptWidth), ref receipt, ref receiptLog);
+                CreateLine(AlignLine(string.Empty, secondHalf, receiptWidth), ref receipt, ref receiptLog);
             }
             else
             {
@@ -727,10 +726,10 @@ namespace MelveDex.Core
             if (left.Length + right.Length >= receiptWidth)
             {
                 int splitLen = right.Length / 2;
-                var result1 = right.Substring(0, splitLen);
-                var result2 = right.Substring(splitLen);
-                CreateLine(AlignLine(left, result1, receiptWidth), textWeight, ref receipt, ref receiptLog);
-                CreateLine(AlignLine(string.Empty, result2, receiptWidth), textWeight, ref receipt, ref receiptLog);
+                var firstHalf = right.Substring(0, splitLen);
+                var secondHalf = right.Substring(splitLen);
+                CreateLine(AlignLine(left, firstHalf, receiptWidth), textWeight, ref receipt, ref receiptLog);
+                CreateLine(AlignLine(string.Empty, secondHalf, receiptWidth), textWeight, ref receipt, ref receiptLog);
             }
             else
             {
@@ -746,9 +745,7 @@ namespace MelveDex.Core
         /// </summary>
         public static string AlignLine(string left, string right, int receiptWidth)
         {
-            int right_spaces = receiptWidth - left.Length;
-            string spaces = right.PadLeft(right_spaces);
-            return left + spaces;
+            return left + right.PadLeft(receiptWidth - left.Length);
         }
 
         public static string AlignLine(string left, string center, string right, int receiptWidth)
@@ -789,8 +786,7 @@ namespace MelveDex.Core
                 line += center.PadLeft(centerSpaces);
                 // Right takes whatever width remains after left and center, so it ends flush with
                 // receiptWidth.
-                var checkLen = line.Length;
-                line += right.PadLeft(receiptWidth - checkLen);
+                line += right.PadLeft(receiptWidth - line.Length);
             }
 
             return line;
